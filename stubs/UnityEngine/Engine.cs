@@ -33,7 +33,9 @@ namespace UnityEngine
 		/// <summary>Ends every object, coroutine and static state, as a program exit does; the next run starts anew.</summary>
 		public static void Reset(string persistentDataPath)
 		{
-			foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
+			// OnDestroy handlers may make new objects (a singleton's getter); those go too.
+			for (int i = 0; i < 5 && objects.Count > 0; i++)
+				foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
 			objects.Clear();
 			kept.Clear();
 			coroutines.Clear();
@@ -43,6 +45,8 @@ namespace UnityEngine
 			levelToLoad = -1;
 			quitRequested = false;
 			Input.Clear();
+			Application.openedURLs.Clear();
+			UnityEngine.Analytics.Analytics.events.Clear();
 			PlayerPrefs.Unload();
 			Application.persistentDataPath = persistentDataPath;
 			Resetting?.Invoke();
@@ -57,6 +61,12 @@ namespace UnityEngine
 			finally { loading = false; }
 			foreach (GameObject go in objects.Skip(first).ToArray())
 				if (go.activeInHierarchy) Activate(go);
+		}
+
+		/// <summary>For the host: the first component of type T on an active object that matches.</summary>
+		public static T Find<T>(Func<T, bool> match) where T : Component
+		{
+			return objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(match);
 		}
 
 		internal static void RequestLoad(int level) { levelToLoad = level; }

@@ -144,6 +144,11 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponents<T>().Concat(transform.children.ToArray().SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
+		}
+
 		public T GetComponentInChildren<T>()
 		{
 			T found = GetComponent<T>();
@@ -192,6 +197,7 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
 
 		/// <summary>Built-in components' own reaction when their object wakes or goes inactive.</summary>
