@@ -44,7 +44,8 @@ public class Host
 			case "gate": said = Meet("Score"); break;
 			case "wall":
 				if (!Playing()) return "no round in play";
-				player.SendMessage("OnCollisionEnter", new Collision(null, new Vector3(3, -6, 0)));
+				PlayerController crashed = player;
+				Engine.Post(() => crashed.SendMessage("OnCollisionEnter", new Collision(null, new Vector3(3, -6, 0))));
 				break;
 			case "escape": Input.PressKey(KeyCode.Escape); break;
 			case "wait":
@@ -59,12 +60,16 @@ public class Host
 		return (said != null ? said + "\n" : "") + Show();
 	}
 
+	int shares;
+
 	bool Playing() { return player && player.canControl; }
 
 	string Press(string name)
 	{
-		Button button = Engine.Find<Button>(b => b.name == name && b.isActiveAndEnabled);
-		return button && button.Click() ? null : "nothing to press: " + name;
+		Button button = Engine.Find<Button>(b => b.name == name && b.isActiveAndEnabled && b.interactable);
+		if (!button) return "nothing to press: " + name;
+		Engine.Post(() => button.Click());
+		return null;
 	}
 
 	/// <summary>The player reaches the nearest coin or score gate that is still there and touches it.</summary>
@@ -74,8 +79,9 @@ public class Host
 		Collider target = LevelGenerator.instance.levelContainer.GetComponentsInChildren<Collider>()
 			.Where(c => c.CompareTag(tag) && c.enabled).OrderBy(c => c.transform.position.x).FirstOrDefault();
 		if (!target) return "no " + tag.ToLowerInvariant() + " in sight";
-		player.transform.position = target.transform.position;
-		player.SendMessage("OnTriggerEnter", target);
+		PlayerController met = player;
+		met.transform.position = target.transform.position;
+		Engine.Post(() => met.SendMessage("OnTriggerEnter", target));
 		return null;
 	}
 
@@ -84,7 +90,10 @@ public class Host
 		Transform content = ui.scrollRectCharacter.content;
 		if (!int.TryParse(arg, out int index) || index < 0 || index >= content.childCount || !ui.panelCharacter.activeInHierarchy)
 			return "no gallery item " + arg;
-		if (pick) return content.GetChild(index).GetComponent<Button>().Click() ? null : "item " + index + " is locked";
+		Button item = content.GetChild(index).GetComponent<Button>();
+		if (pick && !item.interactable) return "item " + index + " is locked";
+		if (pick) Engine.Post(() => item.Click());
+		if (pick) return null;
 		ui.scrollRectCharacter.horizontalNormalizedPosition = content.childCount > 1 ? (float)index / (content.childCount - 1) : 0;
 		return null;
 	}
@@ -96,7 +105,8 @@ public class Host
 		foreach (Transform panel in ui.transform)
 		{
 			if (!panel.name.StartsWith("Panel") || !panel.gameObject.activeSelf) continue;
-			var texts = panel.GetComponentsInChildren<Text>().Where(t => t.isActiveAndEnabled && t.text != "").Select(t => t.name + ": " + t.text);
+			var texts = panel.GetComponentsInChildren<Text>().Where(t => t.isActiveAndEnabled && t.text != "").Select(t => t.name + ": " + t.text)
+				.Concat(panel.GetComponentsInChildren<Image>().Where(i => i.isActiveAndEnabled && i.sprite).Select(i => i.name + ": " + i.sprite.name));
 			sb.AppendLine("[" + panel.name.Substring(6) + "] " + string.Join(" | ", texts));
 		}
 		Transform level = LevelGenerator.instance.levelContainer;
@@ -113,6 +123,11 @@ public class Host
 			sb.AppendLine("level: " + string.Join(", ", pieces));
 			if (player && player.joint) sb.AppendLine("rope to " + player.joint.connectedAnchor);
 		}
+		GooglePlayManager service = SA_Singleton<GooglePlayManager>.instance;
+		if (service.shownUI != null) sb.AppendLine("google play shows " + service.shownUI);
+		service.shownUI = null;
+		if (AndroidSocialGate.shareCount > shares) sb.AppendLine("shared: " + AndroidSocialGate.lastCaption + " | " + AndroidSocialGate.lastMessage + " | " + AndroidSocialGate.lastImagePath);
+		shares = AndroidSocialGate.shareCount;
 		PlayerData data = PlayerDataManager.instance.playerData;
 		sb.Append("score " + GameController.instance.score + "  coins " + data.coins + "  best " + data.highScore);
 		return sb.ToString();

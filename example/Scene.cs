@@ -320,6 +320,7 @@ public static class Scene
 		ui.panelTree = Btn("Tree", b, ui.OnClickTree).gameObject;
 		ui.btnWinAnotherPrize = Btn("Win Another", b, ui.OnClickCharacterWinAnother);
 		ui.txtNewCharacter = Label("New Character", b, false);
+		ui.txtNewCharacter.text = "NEW!";
 		ui.txtWinCharacterName = Label("Win Character Name", b);
 		ui.panelWinCharacterParent = Obj("Win Character", b).transform;
 		ui.leafParticle = Add<ParticleSystem>("Leaves", b);

@@ -203,6 +203,7 @@ public class GameController : UnitySingleton<GameController>
         UnitySingleton<PlayerDataManager>.instance.Save(this.playerData);
 
         InterfaceController.instance.ShowContinue();
+        StartCoroutine(Share.instance.TakeScreenShot(this.player.transform));
 
         // Started by name so Restart can stop it by the same name; without a restart the scene
         // reloads after four seconds.

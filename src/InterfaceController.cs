@@ -645,7 +645,7 @@ public class InterfaceController : MonoBehaviour
 		// When not signed in, this opens the sign-in panel and shows the leaderboard after
 		// connecting.
 		CheckConnected(() => {
-			SA_Singleton<GooglePlayManager>.instance.ShowLeaderBoardById("YOUR_LEADERBOARD_ID");
+			SA_Singleton<GooglePlayManager>.instance.ShowLeaderBoardById(GameController.LB_TOP_SCORES);
 		});
 
 		Analytics.CustomEvent("OnLeaderboardClick", new Dictionary<string, object>

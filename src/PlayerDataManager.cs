@@ -242,7 +242,7 @@ public class PlayerDataManager : UnitySingleton<PlayerDataManager>
 			
 			Debug.Log("==> Trying to Load Friends Score");
             //Loading friends leave this leaderboard if you don't want score accessable only from the #Friends filter
-			SA_Singleton<GooglePlayManager>.instance.LoadPlayerCenteredScores("YOUR_LEADERBOARD_ID", GPBoardTimeSpan.ALL_TIME, GPCollectionType.FRIENDS, 25);
+			SA_Singleton<GooglePlayManager>.instance.LoadPlayerCenteredScores(GameController.LB_TOP_SCORES, GPBoardTimeSpan.ALL_TIME, GPCollectionType.FRIENDS, 25);
 		}
 	}
 
@@ -319,7 +319,7 @@ public class PlayerDataManager : UnitySingleton<PlayerDataManager>
     //When the Google Services pass the scores to 
 	void ActionScoreRequestReceived (GooglePlayResult obj)
 	{
-		GPLeaderBoard leaderboard = null;
+		GPLeaderBoard leaderboard = SA_Singleton<GooglePlayManager>.instance.GetLeaderBoard (GameController.LB_TOP_SCORES);
 		if (leaderboard == null) {
 			Debug.Log ("No Leaderboard found");
 			return;

@@ -16,6 +16,8 @@ public class Share : UnitySingleton<Share>
     {
         byte[] bytes = screenTexture.EncodeToPNG();
         string destination = Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
+        File.WriteAllBytes(destination, bytes);
+        AndroidSocialGate.StartShareIntent(SUBJECT, string.Format(TEXT, score, highScore), destination);
     }
 
     /// <summary>

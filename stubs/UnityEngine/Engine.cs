@@ -40,6 +40,7 @@ namespace UnityEngine
 			kept.Clear();
 			coroutines.Clear();
 			destroyQueue.Clear();
+			posted.Clear();
 			exceptions.Clear();
 			frameCount = 0;
 			levelToLoad = -1;
@@ -69,6 +70,11 @@ namespace UnityEngine
 			return objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault(match);
 		}
 
+		static readonly List<Action> posted = new List<Action>();
+
+		/// <summary>For the host: runs an input event (a tap, a contact) in the next frame, after the scripts' Update, as the event system does.</summary>
+		public static void Post(Action inputEvent) { posted.Add(inputEvent); }
+
 		internal static void RequestLoad(int level) { levelToLoad = level; }
 
 		public static void Step()
@@ -83,6 +89,8 @@ namespace UnityEngine
 			Broadcast("FixedUpdate");
 			Resume(c => c.waiting is WaitForFixedUpdate && c.frame < frameCount);
 			Broadcast("Update");
+			foreach (Action inputEvent in posted.ToArray()) inputEvent();
+			posted.Clear();
 			Resume(c => c.frame < frameCount && (c.waiting == null
 				|| (c.waiting is WaitForSeconds w && Time.time >= c.resumeAt - 1e-4f)))
 				;
