@@ -61,6 +61,7 @@ public class Host
 	}
 
 	int shares;
+	string shown;
 
 	bool Playing() { return player && player.canControl; }
 
@@ -124,8 +125,8 @@ public class Host
 			if (player && player.joint) sb.AppendLine("rope to " + player.joint.connectedAnchor);
 		}
 		GooglePlayManager service = SA_Singleton<GooglePlayManager>.instance;
-		if (service.shownUI != null) sb.AppendLine("google play shows " + service.shownUI);
-		service.shownUI = null;
+		if (service.shownUI != shown) sb.AppendLine("google play shows " + service.shownUI);
+		shown = service.shownUI;
 		if (AndroidSocialGate.shareCount > shares) sb.AppendLine("shared: " + AndroidSocialGate.lastCaption + " | " + AndroidSocialGate.lastMessage + " | " + AndroidSocialGate.lastImagePath);
 		shares = AndroidSocialGate.shareCount;
 		PlayerData data = PlayerDataManager.instance.playerData;
