@@ -207,6 +207,8 @@ public class JobTests : GameTest
 		Assert.Equal(120, Data.coins);
 		Assert.Equal("120", Ui.txtFreeGiftCoins.text);
 		Assert.False(Ui.giftNotification.activeSelf);
+		Assert.Equal(20, Ui.coinShower.coinsBuffer.Count(c => c.activeSelf));
+		Assert.Equal(2, SoundManager.played.Count(s => s == "button"));
 
 		Do("press Close Gift", "press Gift");
 		Assert.True(Ui.panelFreeGiftWait.activeSelf);

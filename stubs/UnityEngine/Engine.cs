@@ -91,9 +91,9 @@ namespace UnityEngine
 			Broadcast("Update");
 			foreach (Action inputEvent in posted.ToArray()) inputEvent();
 			posted.Clear();
-			Resume(c => c.frame < frameCount && (c.waiting == null
-				|| (c.waiting is WaitForSeconds w && Time.time >= c.resumeAt - 1e-4f)))
-				;
+			// Anything else yielded (null included) waits one frame, as in Unity.
+			Resume(c => c.frame < frameCount && (c.waiting is WaitForSeconds ? Time.time >= c.resumeAt - 1e-4f
+				: !(c.waiting is YieldInstruction)));
 			Resume(c => c.waiting is Coroutine child && child.done);
 			Broadcast("LateUpdate");
 			Resume(c => c.waiting is WaitForEndOfFrame);
