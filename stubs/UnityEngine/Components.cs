@@ -48,18 +48,12 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one;
 	}
 
-	public class SphereCollider : Collider
-	{
-		public float radius = 0.5f;
-	}
-
 	/// <summary>A contact the host reports to OnCollisionEnter.</summary>
 	public class Collision
 	{
 		public Vector3 relativeVelocity;
 		public Collider collider;
 		public Collision(Collider collider, Vector3 relativeVelocity) { this.collider = collider; this.relativeVelocity = relativeVelocity; }
-		public GameObject gameObject { get { return collider ? collider.gameObject : null; } }
 	}
 
 	public struct RaycastHit
@@ -219,7 +213,6 @@ namespace UnityEngine
 		float endTime = -1f;
 
 		public void Play() { plays++; endTime = Time.time + duration; }
-		public void Stop() { endTime = -1f; }
 		public bool isPlaying { get { return Time.time < endTime; } }
 		public bool IsAlive() { return isPlaying; }
 		internal override void OnEngineAwake() { if (playOnAwake) Play(); }
@@ -230,7 +223,6 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true;
 	}
 
 	public class Camera : Behaviour
@@ -269,21 +261,13 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
-	/// <summary>Pixels are kept only once written, so a large atlas costs nothing until it is read.</summary>
+	/// <summary>Nothing is rendered here: a texture is blank (black), so a large atlas costs nothing.</summary>
 	public class Texture2D : Texture
 	{
-		Color[] pixels;
-
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-		Color[] Pixels { get { return pixels ?? (pixels = Enumerable.Repeat(Color.black, width * height).ToArray()); } }
-
-		public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return pixels == null ? Color.black : pixels[y * width + x]; }
-
-		/// <summary>Nothing is rendered here, so the pixels read are the blank screen's.</summary>
-		public void ReadPixels(Rect source, int destX, int destY) { pixels = null; }
+		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
 
 		/// <summary>Packs the textures in rows within maxSize and shrinks the atlas to what they use; one UV rect each.</summary>
@@ -301,22 +285,17 @@ namespace UnityEngine
 			}
 			width = Math.Max(1, Math.Min(maxSize, used));
 			height = Math.Max(1, Math.Min(maxSize, y + row));
-			pixels = null;
 			return placed.Select(r => new Rect(r.x / width, r.y / height, r.width / width, r.height / height)).ToArray();
 		}
 
-		/// <summary>A real PNG (8-bit RGBA) of the texture's size and pixels.</summary>
+		/// <summary>A real PNG (8-bit RGBA) of the texture's size, blank.</summary>
 		public byte[] EncodeToPNG()
 		{
 			var raw = new MemoryStream();
-			for (int y = height - 1; y >= 0; y--)
+			for (int y = 0; y < height; y++)
 			{
 				raw.WriteByte(0);
-				for (int x = 0; x < width; x++)
-				{
-					Color c = GetPixel(x, y);
-					foreach (float v in new[] { c.r, c.g, c.b, c.a }) raw.WriteByte((byte)Mathf.RoundToInt(Mathf.Clamp01(v) * 255));
-				}
+				for (int x = 0; x < width; x++) raw.Write(new byte[] { 0, 0, 0, 255 });
 			}
 			var png = new MemoryStream();
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });

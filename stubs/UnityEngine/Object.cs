@@ -139,7 +139,7 @@ namespace UnityEngine
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				T found = t.gameObject.GetComponent<T>();
-				if (found != null && !(found is Object o && !o)) return found;
+				if (found != null) return found;
 			}
 			return default(T);
 		}
@@ -149,17 +149,7 @@ namespace UnityEngine
 			return GetComponents<T>().Concat(transform.children.ToArray().SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T found = GetComponent<T>();
-			if (found != null && !(found is Object o && !o)) return found;
-			foreach (Transform child in transform)
-			{
-				found = child.gameObject.GetComponentInChildren<T>();
-				if (found != null && !(found is Object o2 && !o2)) return found;
-			}
-			return default(T);
-		}
+		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
 		/// <summary>Calls every script's method of that name on this object, with the argument when it takes one.</summary>
 		public void SendMessage(string methodName, object value = null)
@@ -171,13 +161,6 @@ namespace UnityEngine
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return Engine.objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject Find(string name)
-		{
-			return Engine.objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
 		}
 	}
 
@@ -288,7 +271,6 @@ namespace UnityEngine
 	{
 		public Vector2 sizeDelta;
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 	}
 
 	public class ScriptableObject : Object

@@ -25,20 +25,14 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<int> buttonsDown = new HashSet<int>();
 		static readonly HashSet<int> buttonsUp = new HashSet<int>();
-		static readonly HashSet<int> buttonsHeld = new HashSet<int>();
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
-		public static bool GetMouseButton(int button) { return buttonsHeld.Contains(button); }
 
 		public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
-		public static void SetMouseButton(int button, bool down)
-		{
-			(down ? buttonsDown : buttonsUp).Add(button);
-			if (down) buttonsHeld.Add(button); else buttonsHeld.Remove(button);
-		}
+		public static void SetMouseButton(int button, bool down) { (down ? buttonsDown : buttonsUp).Add(button); }
 
 		internal static void Clear()
 		{

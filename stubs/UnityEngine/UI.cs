@@ -92,10 +92,7 @@ namespace UnityEngine.UI
 		public float horizontalNormalizedPosition;
 	}
 
-	public class GridLayoutGroup : Behaviour
-	{
-		public Vector2 cellSize = new Vector2(100, 100);
-	}
+	public class GridLayoutGroup : Behaviour { }
 }
 
 namespace UnityEngine.Analytics
