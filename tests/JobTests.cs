@@ -187,6 +187,17 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void UnfinishedContinueVideoRestartsTheRound()
+	{
+		AdsController.instance.videoCompletes = false;
+		Do("press Play", "gate", "wall", "press Continue Video");
+		Assert.Equal(0, Game.score);
+		Assert.Equal(2, Data.timesPlayed);
+		Assert.False(Ui.panelContinue.activeSelf);
+		Assert.True(Game.player.canControl);
+	}
+
+	[Fact]
 	public void VideoEarnsTwentyCoinsAndACoinShower()
 	{
 		Do("press Video");
@@ -213,6 +224,11 @@ public class JobTests : GameTest
 		Do("press Close Gift", "press Gift");
 		Assert.True(Ui.panelFreeGiftWait.activeSelf);
 		Assert.Matches("^05:59:[0-5][0-9]$", Ui.freeGiftTime.text);
+
+		PlayerPrefs.SetString(TimedRewardsInterface.PREFS_KEY, System.DateTime.UtcNow.AddHours(-7).Ticks.ToString());
+		Do("press Close Gift Wait", "press Gift", "press Open Gift");
+		Assert.Equal(0, (Data.coins - 120) % 10);
+		Assert.InRange(Data.coins - 120, 40, 130);
 	}
 
 	[Fact]
@@ -262,6 +278,19 @@ public class JobTests : GameTest
 		Do("press Win Back", "press Characters");
 		Assert.Equal(Scene.CharacterNames[prize], Ui.characterName.text);
 		Assert.True(Ui.scrollRectCharacter.content.GetChild(prize).GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void DrawOfAnOwnedCharacterKeepsTheSelection()
+	{
+		for (int i = 1; i < 5; i++) Data.AddCharacter(i);
+		Data.selectedCharacter = 0;
+		Data.coins = 100;
+		Do("press Characters", "press Buy Character", "press Tree", "press Tree", "press Tree", "press Tree");
+		Assert.Equal(0, Data.coins);
+		Assert.Equal(0, Data.selectedCharacter);
+		Assert.False(Ui.txtNewCharacter.gameObject.activeSelf);
+		Assert.False(Ui.rays.activeSelf);
 	}
 
 	[Fact]
