@@ -909,9 +909,9 @@ public class InterfaceController : MonoBehaviour
 		panelBuyCharacter.GetComponent<Animator>().SetTrigger("nudge");
 		SoundManager.PlaySFX("treeHit", false, 0, float.MaxValue, float.MaxValue, new Vector3(), (SoundManager.SongCallBack)null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 		
-		// The draw happens on the fourth tap and on every tap after that. Taps 1–3 only play the
-		// nudge effects.
-		if(buyTimesPressed >= 4)
+		// The draw happens on the fourth tap and on every tap after that while 100 coins are left.
+		// Taps 1–3 only play the nudge effects.
+		if(buyTimesPressed >= 4 && playerData.coins >= 100)
 		{
 			Analytics.CustomEvent("OnClickTree", new Dictionary<string, object>
 		   {
@@ -935,9 +935,9 @@ public class InterfaceController : MonoBehaviour
 				// Only a new character becomes the selected one. Duplicates leave the selection
 				// unchanged.
 				playerData.selectedCharacter = prize.id;
-				txtNewCharacter.gameObject.SetActive(true);
-				rays.SetActive(true);
 			}
+			txtNewCharacter.gameObject.SetActive(isNewCharacter);
+			rays.SetActive(isNewCharacter);
 			
 			btnWinAnotherPrize.interactable = playerData.coins >= 100;
 			txtWinCharacterName.text = prize.name;

@@ -95,9 +95,9 @@ public class LevelGenerator : MonoBehaviour
             colorTime +=  Time.deltaTime / COLOR_DURATION;
             colorEval = Mathf.Lerp(0, 1, colorTime);
 
-            // The flag stays on until colorTime reaches COLOR_DURATION, about 36 seconds; Lerp
-            // clamps colorEval at 1 once colorTime passes 1.
-            if (colorTime >= COLOR_DURATION)
+            // The flag stays on until colorTime reaches 1, after the last step has set the end
+            // colours; Lerp clamps colorEval at 1.
+            if (colorTime >= 1)
             {
                 isChangeColor = false;
             }
@@ -213,6 +213,7 @@ public class LevelGenerator : MonoBehaviour
         materialFg.color = colorsFg[colorIndex];
         materialBg1.color = colorsBg1[colorIndex];
         materialBg2.color = colorsBg2[colorIndex];
+        isChangeColor = false;
 
         // Destroy is deferred to frame end, so old pieces still exist while the new ones are
         // created with the same names.

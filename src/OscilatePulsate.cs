@@ -20,7 +20,7 @@ public class OscilatePulsate : MonoBehaviour
 	
 	void FixedUpdate ()
     {
-        if (timer >= duration)
+        if (timer >= 1f || duration == 0f)
         {
             Reset();
         }

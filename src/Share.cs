@@ -12,6 +12,9 @@ public class Share : UnitySingleton<Share>
     public Texture2D screenTexture;
     public Camera ssCamera;
 
+    // The last texture made here; the default picture is an asset and is never destroyed.
+    private Texture2D takenTexture;
+
     public void CallShare(int score, int highScore)
     {
         byte[] bytes = screenTexture.EncodeToPNG();
@@ -33,13 +36,15 @@ public class Share : UnitySingleton<Share>
         int resHeight = Screen.height;
 
         
-        screenTexture = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, true);
+        Destroy(takenTexture);
+        screenTexture = takenTexture = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, true);
         screenTexture.ReadPixels(new Rect(0, 0, resWidth, resHeight / 2), 0, 0);
         screenTexture.Apply();
 
         RenderTexture rt = new RenderTexture(resWidth, resHeight, 24);
         ssCamera.targetTexture = rt;
-        screenTexture = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
+        Destroy(takenTexture);
+        screenTexture = takenTexture = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
         
         ssCamera.Render();
         // ReadPixels reads from the active render texture, so rt must be active here.

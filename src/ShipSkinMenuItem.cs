@@ -29,9 +29,12 @@ public class ShipSkinMenuItem : ShopMenuItem
     public override void UpdateStatus()
     {
         base.UpdateStatus();
-        speedSlider.value = skin.speed / MAX_SPEED;
-        tiltSlider.value = skin.steerSpeed / MAX_TILT;
-        sizeSlider.value = skin.collisionRadius / MAX_SIZE;
+        if (skin)
+        {
+            speedSlider.value = skin.speed / MAX_SPEED;
+            tiltSlider.value = skin.steerSpeed / MAX_TILT;
+            sizeSlider.value = skin.collisionRadius / MAX_SIZE;
+        }
 
         if (skin && skin.IsActiveSkin())
         {

@@ -80,6 +80,7 @@ public class VoxelParticleSystem : MonoBehaviour
     {
         foreach (Transform t in particlesContainer)
         {
+            Destroy(t.GetComponent<MeshRenderer>().material);
             Destroy(t.gameObject);
         }
 

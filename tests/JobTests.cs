@@ -272,6 +272,8 @@ public class JobTests : GameTest
 		Assert.False(Ui.btnWinAnotherPrize.interactable);
 		Assert.Single(Ui.panelWinCharacterParent.GetComponentsInChildren<MeshRenderer>());
 		Assert.True(Ui.rays.activeSelf);
+		Do("press Tree");
+		Assert.Equal(50, Data.coins);
 		Do("wait 2");
 		Assert.InRange(Ui.rays.transform.localScale.x, 5.9f, 15f);
 
@@ -361,6 +363,10 @@ public class JobTests : GameTest
 		AssertPng(AndroidSocialGate.lastImagePath, Screen.width, Screen.height);
 		Assert.StartsWith("2 on #fruitcube. My top is 2.", AndroidSocialGate.lastMessage);
 		Assert.Equal(2, AndroidSocialGate.shareCount);
+
+		Texture2D first = Share.instance.screenTexture;
+		Do("press Play", "wall");
+		Assert.True(first == null);
 	}
 
 	[Fact]
