@@ -27,7 +27,7 @@ public class ConstantSection : LevelSection
         {
             // Only newly instantiated blocks are stored and parented; a reused block is only
             // moved.
-            go = Instantiate(block, position, Quaternion.identity) as GameObject;
+            go = Instantiate(block, position, Quaternion.identity);
             buffer[bufferPos] = go;
             go.transform.SetParent(transform);
         }

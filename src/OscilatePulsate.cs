@@ -31,7 +31,7 @@ public class OscilatePulsate : MonoBehaviour
 
         transform.localScale = Vector3.Slerp(scaleFrom, scaleTo, timer);
 
-        var eulers = new Vector3(rotateTo.x, rotateTo.y, rotateTo.z);
+        var eulers = rotateTo;
         eulers.z = Mathf.LerpAngle(rotateFrom.z, rotateTo.z, timer);
         transform.eulerAngles = eulers;
     }

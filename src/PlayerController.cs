@@ -165,7 +165,7 @@ public class PlayerController : MonoBehaviour {
         {
             UnitySingleton<GameController>.instance.AddCoin();
             SoundManager.PlaySFX("coin");
-            GameObject coinFX = Instantiate(UnitySingleton<GameController>.instance.coinPickFxPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject coinFX = Instantiate(UnitySingleton<GameController>.instance.coinPickFxPrefab, transform.position, Quaternion.identity);
             coinFX.transform.Translate(new Vector3(0, 0.05f, 0));
             Destroy(col.gameObject);
         }

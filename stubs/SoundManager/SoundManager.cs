@@ -4,12 +4,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum SoundDuckingSetting { DoNotDuck, OnlyDuckIfValid, AlwaysDuck }
-
 public class SoundManager
 {
-	public delegate void SongCallBack();
-
 	/// <summary>Every sound effect name asked to play, in order, also while muted.</summary>
 	public static readonly List<string> played = new List<string>();
 	public static bool muted;
@@ -35,12 +31,6 @@ public class SoundManager
 	{
 		played.Add(clipName);
 		if (loop) loopingSfx = clipName;
-	}
-
-	public static void PlaySFX(string clipName, bool loop, int subGroupIndex, float volume, float pitch,
-		Vector3 location, SongCallBack runOnEndFunction, SoundDuckingSetting duckingSetting, float duckVolume, float duckPitch)
-	{
-		PlaySFX(clipName, loop);
 	}
 
 	public static void StopSFX()
