@@ -496,7 +496,7 @@ public class InterfaceController : MonoBehaviour
 				character.locked = false;
 				// Only owned characters can be marked selected. Locked ones keep their prefab
 				// value.
-				character.selected = ((selectedCharacter != null  && selectedCharacter.id == character.id) ? true : false);
+				character.selected = selectedCharacter != null && selectedCharacter.id == character.id;
 			}
 			else
 			{
@@ -556,7 +556,7 @@ public class InterfaceController : MonoBehaviour
             {
                 
 				// A finished rewarded video is worth 20 coins.
-				playerData.AddCoins(20);
+				playerData.AddCoins(GameController.rewardedCoins);
 				PlayerDataManager.instance.Save(playerData);
 				UpdateCoins();
 
@@ -907,7 +907,7 @@ public class InterfaceController : MonoBehaviour
 		buyTimesPressed++;
 		leafParticle.Play();
 		panelBuyCharacter.GetComponent<Animator>().SetTrigger("nudge");
-		SoundManager.PlaySFX("treeHit", false, 0, float.MaxValue, float.MaxValue, new Vector3(), (SoundManager.SongCallBack)null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
+		SoundManager.PlaySFX("treeHit");
 		
 		// The draw happens on the fourth tap and on every tap after that while 100 coins are left.
 		// Taps 1–3 only play the nudge effects.
