@@ -34,9 +34,9 @@ public class EnvironmentChanger : MonoBehaviour
             // five seconds; Lerp clamps any overshoot.
             t += Time.deltaTime / duration;
             Color c = Color.Lerp(prevColor, color, t);
-            float g = Mathf.Lerp(prevAtmosphereThickness, atmosphereThickness, t);
+            float thickness = Mathf.Lerp(prevAtmosphereThickness, atmosphereThickness, t);
             RenderSettings.ambientSkyColor = c;
-            RenderSettings.skybox.SetFloat("_Exposure", g);
+            RenderSettings.skybox.SetFloat("_Exposure", thickness);
             if (t >= 1.0f)
             {
                 isChangeColor = false;
