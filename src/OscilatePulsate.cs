@@ -25,8 +25,8 @@ public class OscilatePulsate : MonoBehaviour
             Reset();
         }
 
-        // timer runs from 0 to 1 over duration seconds; a duration of 0 before the first Reset
-        // would divide by zero.
+        // timer runs from 0 to 1 over duration seconds; an unset duration of 0 is reset above
+        // first, so this never divides by zero.
         timer += Time.deltaTime / duration;
 
         transform.localScale = Vector3.Slerp(scaleFrom, scaleTo, timer);

@@ -34,12 +34,12 @@ public class ShipSkinMenuItem : ShopMenuItem
             speedSlider.value = skin.speed / MAX_SPEED;
             tiltSlider.value = skin.steerSpeed / MAX_TILT;
             sizeSlider.value = skin.collisionRadius / MAX_SIZE;
-        }
 
-        if (skin && skin.IsActiveSkin())
-        {
-            // This must come after base.UpdateStatus so that ACTIVE replaces the text it set.
-            statusText.text = "ACTIVE";
+            if (skin.IsActiveSkin())
+            {
+                // This must come after base.UpdateStatus so that ACTIVE replaces the text it set.
+                statusText.text = "ACTIVE";
+            }
         }
 
     }
